@@ -1,5 +1,4 @@
 using Assets.Scripts.UI;
-using RSG;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Assets.Core.HyperEngine.Scripts.Utilities.Audio;
 using Assets.Game.Scripts.Gameplay;
 using UnityEngine;
 

@@ -50,15 +50,15 @@ public class ResumeCountdown : MonoBehaviour
         _countdownText.text = "3";
         _countdownText.gameObject.SetActive(true);
         Animate();
-        yield return new WaitForSecondsRealTime(1);
+        yield return new WaitForSecondsRealtime(1);
 
         _countdownText.text = "2";
         Animate();
-        yield return new WaitForSecondsRealTime(1);
+        yield return new WaitForSecondsRealtime(1);
 
         _countdownText.text = "1";
         Animate();
-        yield return new WaitForSecondsRealTime(1);
+        yield return new WaitForSecondsRealtime(1);
 
         _countdownText.gameObject.SetActive(false);
         LeanTween.cancel(this.gameObject);

@@ -1,10 +1,7 @@
-using Assets.Core;
 using Assets.Core.HyperEngine.Scripts.UnityObjects;
 using Assets.Game.Scripts.Data;
 using Assets.Game.Scripts.Gameplay;
 using Assets.Game.Scripts.Logic;
-using Assets.Game.Scripts.UI.Popup;
-using HyperCore.Prototype.UI.Popup;
 using UnityEngine;
 
 public class SlimeLoader : HyperGame<FishGameData, FishGameConfig>

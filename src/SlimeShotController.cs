@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using Assets.Game.Scripts.Gameplay;
-using MoreMountains.NiceVibrations;
 using UnityEngine;
-using UnityEngine.Serialization;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -2,31 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Game.Scripts.Core.Enums;
-using Assets.Game.Scripts.Core.Extensions;
 using Assets.Game.Scripts.Data;
-using Assets.Game.Scripts.Data.Arenas;
-using Assets.Game.Scripts.Input;
 using Assets.Game.Scripts.Logic;
-using Assets.Game.Scripts.Tools;
 using Assets.Game.Scripts.UI;
-using Assets.Game.Scripts.UI.Windows.SettingsWindows;
-using Assets.Game.Scripts.UI.Windows.Win;
-using Assets.Game.Scripts.UI.Windows.WindowsBases;
-using Assets.Core.HyperEngine.Scripts.Core.Enums;
-using Assets.Core.HyperEngine.Scripts.Core.Logic;
-using Assets.Core.HyperEngine.Scripts.Core.Services.Audio.Sounds;
-using Assets.Core.HyperEngine.Scripts.Tools;
-using Assets.Core.HyperEngine.Scripts.Tools.Animations;
 using Assets.Core.HyperEngine.Scripts.UnityObjects;
-using Data;
-using MoreMountains.NiceVibrations;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
-using Assets.Core.HyperEngine.Scripts.Core.Services.Data;
-using Assets.Game.Scripts.Advertisement;
-using Assets.Game.Scripts.Data.CloudStates;
 
 /// <summary>
 /// Builds one menu item per boss slot, marks which bosses are unlocked and loads the first unlocked

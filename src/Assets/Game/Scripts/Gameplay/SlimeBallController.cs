@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ProceduralToolkit;
 using UnityEngine;
 
 namespace Assets.Game.Scripts.Gameplay

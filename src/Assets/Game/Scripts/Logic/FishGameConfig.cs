@@ -1,4 +1,3 @@
-using Assets.Core.HyperEngine.Scripts.Analytics;
 using Assets.Core.HyperEngine.Scripts.Engine.Config;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Core.HyperEngine.Scripts.Engine.Config
+{
+    public abstract class BaseGameConfiguration : ScriptableObject
+    {
+    }
+}

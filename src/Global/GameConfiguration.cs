@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GameConfiguration : MonoSingleton<GameConfiguration>
+{
+    [SerializeField]
+    private bool _debugMode;
+
+    public static bool DebugMode => instance != null && instance._debugMode;
+}
