@@ -6,7 +6,7 @@ public class BarrelSideColor : MonoBehaviour
     private Material material;
     private MeshRenderer _renderer;
 
-    void Start()
+    void Awake()
     {
         _renderer = GetComponent<MeshRenderer>();
     }

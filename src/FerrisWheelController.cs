@@ -235,8 +235,8 @@ public class FerrisWheelController : MonoBehaviour
         {
             // Integer division spreads the coloured sides evenly. For example, 12 sides with 3
             // pre-coloured gives indices 0, 4 and 8.
-            var index = i * _sidesContainer.childCount / _numberOfPreColors;
-            _sidesContainer.GetChild(index).GetComponent<BarrelSideColor>().SetColor(SlimeBallController.instance.GetSlimeColor());
+            var index = i * _sideTransforms.Length / _numberOfPreColors;
+            _sideTransforms[index].GetComponent<BarrelSideColor>().SetColor(SlimeBallController.instance.GetSlimeColor());
             // The whole chain takes about 0.3 seconds, whatever the count.
             yield return new WaitForSeconds(0.3f / (_numberOfPreColors));
         }

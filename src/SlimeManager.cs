@@ -343,8 +343,7 @@ public class SlimeManager: MonoBehaviour
     private IEnumerator ScaleWithEase() {
         var startTime = Time.time;
         var startScale = _ballRelativeScale;
-        // Target is one hit ahead, e.g. hit 3 of 10 aims at 0.4. A tween cut off on its last frame
-        // may stop short of endScale.
+        // Target is one hit ahead, e.g. hit 3 of 10 aims at 0.4.
         var endScale = (_hitCount + 1f) / _targetHitCount;
 
         while (Time.time < startTime + _growTweenDuration) {
@@ -355,6 +354,9 @@ public class SlimeManager: MonoBehaviour
             
             yield return null;
         }
+
+        _ballRelativeScale = endScale;
+        UpdateScale();
     }
 
     private int GetCenterBallLayer() {
