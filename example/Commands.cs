@@ -15,7 +15,7 @@ public static class Commands
     public const float FrameLength = 1 / 60f;
     static readonly string[] ScreenNames = { "LobbyPanel", "ContinueScreen", "GameOverScreen", "DebugMenu", "BossNotice", "BossCelebration", "NoSlimes" };
 
-    /// <summary>A fresh start from the given progress; the start-up scene loads the game scene.</summary>
+    /// <summary>A fresh start from the given progress; the start-up scene loads the game scene, which then starts.</summary>
     public static void Launch(PlayerProgress progress = null)
     {
         EngineHost.Reset();
@@ -24,6 +24,7 @@ public static class Commands
         EngineHost.RegisterScene(Scenes.LobbyScene, Scenes.BuildLobby);
         EngineHost.RegisterScene(Scenes.GameScene, Scenes.BuildGame);
         EngineHost.BuildScene(Scenes.BuildStartup);
+        EngineHost.Frame(FrameLength);
         EngineHost.Frame(FrameLength);
     }
 
