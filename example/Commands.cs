@@ -38,7 +38,7 @@ public static class Commands
         switch (words[0])
         {
             case "wait": EngineHost.Run(Number(1), FrameLength); return null;
-            case "click": return Click(Arg(1));
+            case "click": return Click(Arg(1), words.Length > 2 ? int.Parse(words[2]) : 0);
             case "tap": return Tap(Number(1), Number(2));
             case "key": return Key(Arg(1));
             case "hit": return Hit(int.Parse(Arg(1)), Arg(2));
@@ -46,14 +46,15 @@ public static class Commands
             case "pause": return Pause(true);
             case "resume": return Pause(false);
             case "show": return Show();
-            default: return "commands: wait S, click NAME, tap X Y, key K, hit N [NAME], send NAME METHOD [ARG], pause, resume, show";
+            default: return "commands: wait S, click NAME [N], tap X Y, key K, hit N [NAME], send NAME METHOD [ARG], pause, resume, show";
         }
     }
 
-    public static string Click(string name)
+    /// <summary>Clicks the active, interactable button of that name (the nth, where several share it).</summary>
+    public static string Click(string name, int nth = 0)
     {
         var button = EngineHost.LiveObjects.Select(go => go.GetComponent<Button>())
-            .FirstOrDefault(b => b != null && b.name == name && b.gameObject.activeInHierarchy && b.interactable);
+            .Where(b => b != null && b.name == name && b.gameObject.activeInHierarchy && b.interactable).Skip(nth).FirstOrDefault();
         if (button == null) return "no active button " + name;
         button.onClick.Invoke();
         EngineHost.Frame(FrameLength);
@@ -133,12 +134,20 @@ public static class Commands
         var sides = WheelSides().Select(s => s == null ? "gone"
             : s.GetComponent<BarrelSideColor>() is var c && c.IsBad ? "red" : c.IsColored ? "coloured" : "plain");
         if (sides.Any()) text.AppendLine($"wheel ({FerrisWheelController.instance.GetSpeed():0.00}): " + string.Join(" ", sides.Select((s, i) => $"{i}:{s}")));
-        foreach (var item in Object.FindObjectsOfType<SlimeScollItem>())
-            text.AppendLine($"boss {item.BossIndex}: {(item.GetComponent<Button>().interactable ? "unlocked" : "locked")}");
+        var items = Object.FindObjectsOfType<SlimeScollItem>().Select(i => $"{i.BossIndex}:{(i.GetComponent<Button>().interactable ? "unlocked" : "locked")}");
+        if (items.Any()) text.AppendLine("boss items: " + string.Join(" ", items));
         var slime = Assets.Game.Scripts.Gameplay.SlimeBallController.instance;
-        if (slime != null) text.AppendLine("slime material: " + slime.GetSlimeMaterial().name);
-        if (Camera.main != null) text.AppendLine($"camera size {Camera.main.orthographicSize:0.###}");
-        text.AppendLine($"sound volume {AudioListener.volume}");
+        if (slime != null)
+        {
+            var nodes = slime.GetComponentsInChildren<Rigidbody>();
+            var push = nodes.Aggregate(Vector3.zero, (sum, node) => sum + node.velocity) / Math.Max(nodes.Length, 1);
+            text.AppendLine($"slime material: {slime.GetSlimeMaterial().name}, nodes' mean velocity {push}");
+        }
+        var background = GameObject.Find("Background");
+        if (background != null) text.AppendLine("background " + background.GetComponent<SpriteRenderer>().color);
+        if (Camera.main != null) text.AppendLine($"camera size {Camera.main.orthographicSize:0.###} at {Camera.main.transform.position}");
+        var playing = Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name);
+        text.AppendLine($"sound volume {AudioListener.volume}, playing: {string.Join(", ", playing)}");
         var progress = PlayerProgression.LoadPlayerProgress();
         text.Append($"progress: level {progress.Level}, high score {progress.HighScore}, bosses [{string.Join(", ", progress.UnlockedBosses)}], " +
                     $"level set {(progress.SavedLevels == null ? "none" : string.Join(" ", progress.SavedLevels.Select(l => $"{l.Difficulty}.{l.LevelIndex}")))}");

@@ -282,7 +282,7 @@ public static class Scenes
 
     static Camera MainCamera()
     {
-        var go = Obj("Main Camera");
+        var go = Obj("MainCamera");
         go.tag = "MainCamera";
         go.transform.position = new Vector3(0, 0, -10);
         return go.AddComponent<Camera>();
