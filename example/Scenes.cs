@@ -95,6 +95,7 @@ public static class Scenes
         var levelManager = game.AddComponent<LevelManager>();
         var slimeManager = game.AddComponent<SlimeManager>();
         var gameManager = game.AddComponent<GameManager>();
+        gameManager.InterstitialDelay = 1f;
         Sounds(game.AddComponent<SingleSoundPlayer>(), "Grow");
         var hitParticles = Obj("HitParticles", game.transform);
         hitParticles.SetActive(false);
