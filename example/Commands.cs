@@ -1,4 +1,5 @@
-// The player's input as typed commands, and what the player would see. Each frame is 1/60 s.
+// The player's input as typed commands, each acted on in the frame it runs, and what the player
+// would see. Each frame is 1/60 s.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -56,8 +57,7 @@ public static class Commands
         var button = EngineHost.LiveObjects.Select(go => go.GetComponent<Button>())
             .Where(b => b != null && b.name == name && b.gameObject.activeInHierarchy && b.interactable).Skip(nth).FirstOrDefault();
         if (button == null) return "no active button " + name;
-        button.onClick.Invoke();
-        EngineHost.Frame(FrameLength);
+        EngineHost.Frame(FrameLength, button.onClick.Invoke);
         return null;
     }
 
@@ -89,9 +89,11 @@ public static class Commands
         Collider sideCollider = sides[side].GetComponent<Collider>(), ballCollider = ball.GetComponent<Collider>();
         if (!sideCollider.enabled || !ballCollider.enabled) return "no collision";
         var point = sides[side].position;
-        ball.SendMessage("OnCollisionEnter", new Collision(sideCollider, point));
-        sides[side].gameObject.SendMessage("OnCollisionEnter", new Collision(ballCollider, point));
-        EngineHost.Frame(FrameLength);
+        EngineHost.Frame(FrameLength, () =>
+        {
+            ball.SendMessage("OnCollisionEnter", new Collision(sideCollider, point));
+            sides[side].gameObject.SendMessage("OnCollisionEnter", new Collision(ballCollider, point));
+        });
         return null;
     }
 
@@ -99,15 +101,13 @@ public static class Commands
     {
         var target = GameObject.Find(name);
         if (target == null) return "no object " + name;
-        target.SendMessage(method, arg);
-        EngineHost.Frame(FrameLength);
+        EngineHost.Frame(FrameLength, () => target.SendMessage(method, arg));
         return null;
     }
 
     public static string Pause(bool paused)
     {
-        EngineHost.Broadcast("OnApplicationPause", paused);
-        EngineHost.Frame(FrameLength);
+        EngineHost.Frame(FrameLength, () => EngineHost.Broadcast("OnApplicationPause", paused));
         return null;
     }
 

@@ -71,8 +71,11 @@ namespace UnityEngine
             for (double end = Time._unscaledTime + seconds - frameLength / 2; Time._unscaledTime < end;) Frame(frameLength);
         }
 
-        /// <summary>One frame: Start, Update, coroutines, LateUpdate, then the end-of-frame work.</summary>
-        public static void Frame(float length)
+        /// <summary>
+        /// One frame: Start, the host's input event (a click, a collision), Update, coroutines,
+        /// LateUpdate, then the end-of-frame work.
+        /// </summary>
+        public static void Frame(float length, Action input = null)
         {
             FrameCount++;
             Time.unscaledDeltaTime = length;
@@ -86,6 +89,8 @@ namespace UnityEngine
                 behaviour._started = true;
                 Call(behaviour, "Start");
             }
+            try { input?.Invoke(); }
+            catch (Exception e) { Debug.LogException(e); }
             foreach (var behaviour in Behaviours().Where(b => b._started)) if (Active(behaviour)) Call(behaviour, "Update");
             foreach (var coroutine in Coroutines.ToArray())
             {
