@@ -123,6 +123,8 @@ public static class Commands
         text.AppendLine($"scene {EngineHost.SceneIndex}, lobby {(lobby != null && lobby.isShowing ? "shown" : "hidden")}, time scale {Time.timeScale:0.##}");
         var screens = EngineHost.LiveObjects.Where(go => ScreenNames.Contains(go.name) && go.activeInHierarchy).Select(go => go.name);
         text.AppendLine("screens: " + string.Join(", ", screens));
+        var countdownBar = GameObject.Find("FillFront");
+        if (countdownBar != null) text.AppendLine($"countdown bar {countdownBar.GetComponent<Image>().fillAmount:0.00}");
         foreach (var adapter in Object.FindObjectsOfType<TextAdapter>().Where(t => !string.IsNullOrEmpty(t.text)))
             text.AppendLine($"text {adapter.name}: \"{adapter.text}\"{(adapter.color.a < 0.05f ? " (faded out)" : "")}");
         var ammo = Object.FindObjectOfType<AmmoDisplay>();
