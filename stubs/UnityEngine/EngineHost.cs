@@ -66,7 +66,7 @@ namespace UnityEngine
             foreach (var go in LiveObjects.ToArray()) go.SendMessage(methodName, value);
         }
 
-        public static void Run(float seconds, float frameLength = 1 / 60f)
+        public static void Run(float seconds, float frameLength)
         {
             for (double end = Time._unscaledTime + seconds - frameLength / 2; Time._unscaledTime < end;) Frame(frameLength);
         }

@@ -227,23 +227,11 @@ namespace UnityEngine
         /// <summary>In [0, 1], both ends included.</summary>
         public static float value => _random.Next(Steps + 1) / (float)Steps;
 
-        /// <summary>max excluded; min when they are equal; in (max, min] when max is below min, as in Unity.</summary>
-        public static int Range(int min, int max)
-        {
-            if (min < max)
-                return _random.Next(min, max);
-            if (min > max)
-                return max + min - _random.Next(max, min);
-            return min;
-        }
+        /// <summary>max excluded.</summary>
+        public static int Range(int min, int max) => _random.Next(min, max);
 
         /// <summary>Both ends included.</summary>
-        public static float Range(float min, float max)
-        {
-            float t = value;
-            float r = t >= 1 ? max : min + (max - min) * t;
-            return Math.Clamp(r, Math.Min(min, max), Math.Max(min, max));
-        }
+        public static float Range(float min, float max) => min + (max - min) * value;
 
         /// <summary>Uniform over the ball of radius 1.</summary>
         public static Vector3 insideUnitSphere
@@ -263,23 +251,18 @@ namespace UnityEngine
 
     public struct Bounds
     {
-        private Vector3 _center;
-        private Vector3 _size;
+        private readonly Vector3 _center;
+        private readonly Vector3 _size;
 
         public Bounds(Vector3 center, Vector3 size) { _center = center; _size = size; }
 
-        public Vector3 center { get => _center; set => _center = value; }
-        public Vector3 size { get => _size; set => _size = value; }
         public Vector3 min => _center - _size * 0.5f;
-        public Vector3 max => _center + _size * 0.5f;
     }
 
     /// <summary>A bit per layer.</summary>
     public struct LayerMask
     {
         [SerializeField] private int _mask;
-
-        public int value { get => _mask; set => _mask = value; }
 
         public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { _mask = mask };
@@ -302,14 +285,14 @@ namespace UnityEngine
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-        /// <summary>Get returns a copy; set stores a copy sorted by time (ties keep their order).</summary>
+        /// <summary>Set stores a copy sorted by time.</summary>
         public Keyframe[] keys
         {
-            get => _keys == null ? new Keyframe[0] : (Keyframe[])_keys.Clone();
-            set => _keys = value == null ? new Keyframe[0] : value.OrderBy(k => k.time).ToArray();
+            get => (Keyframe[])_keys.Clone();
+            set => _keys = value.OrderBy(k => k.time).ToArray();
         }
 
-        public int length => _keys?.Length ?? 0;
+        public int length => _keys.Length;
 
         /// <summary>0 for an empty curve.</summary>
         public float Evaluate(float time)
@@ -318,15 +301,6 @@ namespace UnityEngine
             if (n == 0)
                 return 0;
             var k = _keys;
-            for (int i = 1; i < n; i++)
-            {
-                // Keys filled in directly (by a loader) may be out of order.
-                if (k[i].time < k[i - 1].time)
-                {
-                    _keys = k = k.OrderBy(key => key.time).ToArray();
-                    break;
-                }
-            }
             if (time <= k[0].time)
                 return k[0].value;
             for (int i = 1; i < n; i++)
