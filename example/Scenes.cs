@@ -227,7 +227,7 @@ public static class Scenes
         {
             var group = Obj("Difficulty " + d, groups.transform);
             for (int i = 0; i < 3; i++)
-                Level($"Random {d}.{i + 1}", group.transform, d, d == 5 ? 12 + i : (2 * d + i) % 10, 5 + d, Math.Min(d + 1, 4), i == 1);
+                Level($"Random {d}.{i + 1}", group.transform, d, d == 5 ? 12 + i : (2 * d + i) % 10, 3 + d, Math.Min(d + 1, 4), i == 1);
         }
         return groups.transform;
     }

@@ -194,11 +194,25 @@ public class JobTests1 : IDisposable
         Assert.Contains("\"SavedLevels\":[{", PlayerPrefs.GetString("PlayerProgress"));
         Assert.Equal($"Slime {(2 + set[0].LevelIndex) % 10} ball", SlimeBallController.instance.GetSlimeMaterial().name);
         Play();
-        Shoot(1, 2, 3, 4, 5, 7);
+        Shoot(1, 2, 3, 4);
         Commands.Execute("wait 2");
         Assert.Equal(12, Saved.Level);
         Assert.Equal(set, Saved.SavedLevels.Select(l => (l.Difficulty, l.LevelIndex)));
         Assert.Equal($"Slime {(4 + set[1].LevelIndex) % 10} ball", SlimeBallController.instance.GetSlimeMaterial().name);
+        // Levels 12 to 15 hit plain sides only; the wheel pre-colours 3, then 4 of its 12 sides.
+        Shoot(1, 2, 3, 5, 6);
+        foreach (var plain in new[] { new[] { 1, 2, 4, 5, 7, 8 }, new[] { 1, 2, 4, 5, 7, 8, 10 }, new[] { 1, 2, 4, 5, 7, 8, 10, 11 } })
+        {
+            Commands.Execute("wait 2");
+            Shoot(plain);
+        }
+        Commands.Execute("wait 0.5");
+        Assert.Equal(new[] { 12 + set[4].LevelIndex }, Saved.UnlockedBosses);
+        Assert.Null(Saved.SavedLevels);
+        Commands.Execute("wait 3");
+        Assert.Equal(16, Saved.Level);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Saved.SavedLevels.Select(l => l.Difficulty));
+        Assert.Equal("Level 16", Text("LevelNotifier"));
     }
 
     [Fact]

@@ -49,9 +49,9 @@ public class RuleCaseTests
     {
         var set = new[] { (1, 0), (2, 1), (3, 2), (4, 0), (5, 1) }
             .Select(s => new LevelSave { Difficulty = s.Item1, LevelIndex = s.Item2 }).ToList();
-        // The random level (difficulty d, index k) has slime (2d + k) % 10 (group 5: 12 + k) and 5 + d shots.
-        Assert.Equal(("Slime 2 ball", 6), LevelPlayed(11, set));
-        Assert.Equal(("Slime 13 ball", 10), LevelPlayed(15, set));
+        // The random level (difficulty d, index k) has slime (2d + k) % 10 (group 5: 12 + k) and 3 + d shots.
+        Assert.Equal(("Slime 2 ball", 4), LevelPlayed(11, set));
+        Assert.Equal(("Slime 13 ball", 8), LevelPlayed(15, set));
         Assert.Equal(new[] { 0, 1, 2, 0, 1 }, PlayerProgression.LoadPlayerProgress().SavedLevels.Select(s => s.LevelIndex));
     }
 
