@@ -191,6 +191,14 @@ public class JobTests2
         Assert.Equal("Slime 2 ball", SlimeBallController.instance.GetSlimeMaterial().name);
         Commands.Key("5");
         Assert.Equal("Slime 4 ball", SlimeBallController.instance.GetSlimeMaterial().name);
+        Commands.Click("Play");
+        Commands.Execute("wait 0.5");
+        Commands.Key("S");
+        Commands.Click("Shoot");
+        Commands.Hit(1); // the hit's bounce ends the shake
+        Commands.Execute("wait 1.5");
+        Assert.False(Shakeable.instance.shouldShake);
+        Assert.Equal(Vector3.zero, Shakeable.instance.transform.position);
     }
 
     static float Speed => FerrisWheelController.instance.GetSpeed();

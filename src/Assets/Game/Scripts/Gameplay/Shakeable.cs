@@ -69,8 +69,12 @@ namespace Assets.Game.Scripts.Gameplay
 
         public void HitBump(float force) {
             LeanTween.cancel(gameObject);
-            // The bounce ends at the base Y, so it also undoes any leftover shake offset on that
-            // axis.
+            // The cancel also drops a running shake's completion, so the shake ends here and its
+            // offset is undone before the bounce, which ends at the base Y.
+            shouldShake = false;
+            shakeForce = 0;
+            outputMovement = Vector3.zero;
+            transform.position = _basePosition;
             LeanTween.moveY(gameObject, _basePosition.y + 1f*force, 0.03f).setEaseOutBack().setOnComplete(() =>
             {
                 LeanTween.moveY(gameObject, _basePosition.y, 0.3f).setEaseOutBack();
