@@ -200,6 +200,8 @@ public class FerrisWheelController : MonoBehaviour
     {
        TryInstantiatePins();
 
+       TryAdjustSideLengths();
+
        TrySetSideTransformsPosition();
     }
 
@@ -208,6 +210,7 @@ public class FerrisWheelController : MonoBehaviour
         // Previous pins are destroyed before the array is replaced, otherwise they would be
         // orphaned in the container.
         TryCleanupSideTransforms(); 
+        ResetCurrentParameters();
         
         _sideTransforms = new Transform[_numberOfPins];
 
@@ -279,7 +282,7 @@ public class FerrisWheelController : MonoBehaviour
 
     private void SetSidePassability(int sideTransformIndex)
     {
-        _sideTransforms[sideTransformIndex].gameObject.layer = _passableLayer;
+        _sideTransforms[sideTransformIndex].gameObject.layer = SlimeManager.BitmaskToLayer(_passableLayer);
     }
     
     private void TrySetSideTransformsPosition()
@@ -314,7 +317,7 @@ public class FerrisWheelController : MonoBehaviour
         //Destroy prefabs
         for (int i = _pinsContainer.childCount - 1; i >= 0; i--)
         {
-            Destroy(_sidesContainer.GetChild(i).gameObject);
+            Destroy(_pinsContainer.GetChild(i).gameObject);
         }
 
         _sideTransforms = null;

@@ -228,6 +228,11 @@ public class JobTests2
         Commands.Send("Wheel", "SetSideLength", "0.5");
         Assert.Equal(8, Commands.WheelSides().Length);
         Assert.DoesNotContain(sides, s => s == Commands.WheelSides()[0]);
+        typeof(FerrisWheelController).GetField("_sidesContainer", BindingFlags.Instance | BindingFlags.NonPublic)
+            .SetValue(FerrisWheelController.instance, new GameObject("Sides").transform);
+        Commands.Send("Wheel", "SetNumberOfPins", "6"); // cleared from the pins container; the new pins take the set length
+        Assert.Equal(6, Commands.WheelSides().Length);
+        Assert.All(Commands.WheelSides(), s => Assert.Equal(0.5f, s.localScale.x));
         Commands.Launch(new PlayerProgress { Level = 2 }); // a curve 0.3 -> 0.9 -> 0.3 over 2.5 s
         Commands.Execute("wait 1.55");
         Assert.InRange(Mathf.Abs(Speed), 0.85f, 0.9f);
