@@ -77,6 +77,10 @@ public class JobTests2
         Assert.NotSame(slime, SlimeBallController.instance);
         Assert.Single(Object.FindObjectsOfType<SlimeBallController>());
         Assert.Equal("Slime 15 ball", SlimeBallController.instance.GetSlimeMaterial().name);
+        SlimeBallController.instance.SetSlimeMaterial(19);
+        var lastColor = SlimeBallController.instance.GetSlimeColor();
+        SlimeBallController.instance.SetSlimeMaterial(25); // past the 20 setups: the last one
+        Assert.Equal(lastColor, SlimeBallController.instance.GetSlimeColor());
         Assert.Null(Commands.Click("Play"));
         Assert.Equal(2, EngineHost.SceneIndex);
         OpenCollection(new PlayerProgress());

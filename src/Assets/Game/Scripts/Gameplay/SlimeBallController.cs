@@ -39,12 +39,12 @@ namespace Assets.Game.Scripts.Gameplay
         }
 
         /// <summary>
-        /// The index is stored as given; only TryApplyMaterialDataIndex clamps it.
+        /// The index is stored clamped to the last setup, as TryApplyMaterialDataIndex clamps it.
         /// </summary>
         public void SetSlimeMaterial(int i)
         {
             TryApplyMaterialDataIndex(i);
-            _currentSlimeIndex = i;
+            _currentSlimeIndex = Mathf.Min(i, _slimeMaterialDatas.Length - 1);
         }
 
         public void ApplyForce(Vector3 t, float val)
