@@ -42,6 +42,7 @@ public class AmmoDisplay : MonoBehaviour
             Destroy(tr.gameObject);
         }
 
+        StopAllCoroutines();
         StartCoroutine(CreateAmmoDisplay(amount));
 
         _ammoIsSet = true;
@@ -50,6 +51,7 @@ public class AmmoDisplay : MonoBehaviour
     private void OnAmmoSet(int amount)
     {
         _ammo = amount;
+        _ammoIsSet = false;
         if (MonoSingleton<Lobby>.instance.isShowing)
             return;
 
