@@ -195,6 +195,7 @@ public class SlimeManager: MonoBehaviour
 
         AddForceToShot(_loadedShot);
         _loadedShot.Shoot();
+        _loadedShot = null;
         LoadSlimeShot();
     }
 
@@ -322,8 +323,6 @@ public class SlimeManager: MonoBehaviour
         foreach (var rigidbodyPart in _physXMassSpringModel.m_rigidBodies) {
             rigidbodyPart.AddForce(forceToAdd);
         }
-
-        StartScaleWithEase();
     }
 
     /// <summary>
