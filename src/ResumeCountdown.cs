@@ -41,6 +41,8 @@ public class ResumeCountdown : MonoBehaviour
         // Game time stops now; WaitForSecondsRealtime is used so the countdown still moves
         // forward.
         Time.timeScale = 0;
+        // A ramp still running from the last countdown would raise time again.
+        LeanTween.cancel(gameObject);
         StopAllCoroutines();
         StartCoroutine(CountdownCor());
     }
