@@ -12,7 +12,7 @@ namespace Assets.Game.Scripts.Shape
         {
             float p1p2x = p2.x - p1.x;
             float p3p4x = p3.x - p4.x;
-            float minp1p2x, minp3p4x, maxp1p2x, maxp3p4x;
+            float minp1p2x, maxp1p2x;
             // Bounding boxes are tested on x, then on y, so most pairs are rejected before the
             // cross products.
             if (p1p2x < 0)
@@ -30,7 +30,7 @@ namespace Assets.Game.Scripts.Shape
             }
             float p1p2y = p2.y - p1.y;
             float p3p4y = p3.y - p4.y;
-            float minp1p2y, minp3p4y, maxp1p2y, maxp3p4y;
+            float minp1p2y, maxp1p2y;
             if (p1p2y < 0)
             {
                 minp1p2y = p2.y; maxp1p2y = p1.y;
@@ -43,17 +43,17 @@ namespace Assets.Game.Scripts.Shape
             }
             float p1p3x = p1.x - p3.x;
             float p1p3y = p1.y - p3.y;
-            // a and b must lie between 0 and bunbo, whatever bunbo's sign, for the crossing to
+            // a and b must lie between 0 and the denominator, whatever its sign, for the crossing to
             // fall on both segments.
             float a = p3p4y * p1p3x - p3p4x * p1p3y;
-            float bunbo = p1p2y * p3p4x - p1p2x * p3p4y;
-            if (bunbo > 0) { if (a < 0 || a > bunbo) return false; }
-            else { if (a > 0 || a < bunbo) return false; }
+            float denominator = p1p2y * p3p4x - p1p2x * p3p4y;
+            if (denominator > 0) { if (a < 0 || a > denominator) return false; }
+            else { if (a > 0 || a < denominator) return false; }
             float b = p1p2x * p1p3y - p1p2y * p1p3x;
-            if (bunbo > 0) { if (b < 0 || b > bunbo) return false; }
-            else { if (b > 0 || b < bunbo) return false; }
+            if (denominator > 0) { if (b < 0 || b > denominator) return false; }
+            else { if (b > 0 || b < denominator) return false; }
             // Checked last; with zero, the range tests above only pass when a and b are zero too.
-            if (bunbo == 0) return false;
+            if (denominator == 0) return false;
             return true;
         }
 
