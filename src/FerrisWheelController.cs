@@ -188,9 +188,9 @@ public class FerrisWheelController : MonoBehaviour
         
         for (int i = 0; i < _sideTransforms.Length; i++)
         {
-            var sideTrasform = _sideTransforms[i];        
+            var sideTransform = _sideTransforms[i];        
             // Only X is scaled, so the side's thickness and depth are kept.
-            sideTrasform.localScale = new Vector3(_relativeColliderLength, sideTrasform.localScale.y, sideTrasform.localScale.z);
+            sideTransform.localScale = new Vector3(_relativeColliderLength, sideTransform.localScale.y, sideTransform.localScale.z);
         }
 
         _currentCollidersLength = _relativeColliderLength;
@@ -257,18 +257,17 @@ public class FerrisWheelController : MonoBehaviour
             bool isActive = col.gameObject.activeSelf;
             col.gameObject.SetActive(true);
             
-            float curretYBounds = col.bounds.min.y;
+            float currentYBounds = col.bounds.min.y;
             
             col.gameObject.SetActive(isActive);
 
-            if (curretYBounds < minYBounds)
+            if (currentYBounds < minYBounds)
             {
                 closestSideTransform = _pinsContainer.GetChild(i);
-                minYBounds = curretYBounds;
+                minYBounds = currentYBounds;
             }
         }
 
-        var scale = closestSideTransform.localScale;
         closestSideTransform.gameObject.SetActive(true);
     }
 
