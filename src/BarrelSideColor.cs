@@ -48,8 +48,8 @@ public class BarrelSideColor : MonoBehaviour
             var scale = _child.transform.localScale;
             scale.x = scale.y = 1.7f;
             _child.GetComponent<BarrelSideAnimation>().ShouldScale = false;
-            LeanTween.cancel(_child.gameObject);
-            LeanTween.scale(_child.gameObject, scale, 0.2f).setEaseOutBack();
+            LeanTween.cancel(_child);
+            LeanTween.scale(_child, scale, 0.2f).setEaseOutBack();
             IsColored = true;
         }
         if (material != null)

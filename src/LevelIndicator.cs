@@ -81,8 +81,7 @@ public class LevelIndicator : MonoBehaviour
     string LevelName(int level)
     {
         // The top label shows the group number, so levels 6 to 10 read Level 2.
-        string s = string.Format("Level {0}", Mathf.CeilToInt(level / 5f));
-        return s;
+        return string.Format("Level {0}", Mathf.CeilToInt(level / 5f));
     }
 
     void ShowLevelText(int level)

@@ -9,8 +9,7 @@ public class ParticlesSlimeColor : MonoBehaviour {
     // Start is called before the first frame update
     void Start()
     {
-        var newColor = SlimeBallController.instance.GetSlimeColor();
         var main = GetComponent<ParticleSystem>().main;
-        main.startColor = newColor;
+        main.startColor = SlimeBallController.instance.GetSlimeColor();
     }
 }

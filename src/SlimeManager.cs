@@ -176,8 +176,7 @@ public class SlimeManager: MonoBehaviour
             _loadedShot = null;
             yield break;
         }
-        var loadedSlimeShot = GetOrInstantiateSlimeShot();
-        _loadedShot = loadedSlimeShot;
+        _loadedShot = GetOrInstantiateSlimeShot();
 
         // Kinematic so the loaded shot stays on the start marker until AddForceToShot releases it.
         _loadedShot.Rigidbody.isKinematic = true;
@@ -208,7 +207,7 @@ public class SlimeManager: MonoBehaviour
         slimeShotController.HitDetected += OnSlimeShotHitDetected;
         slimeShotController.transform.SetParent(_slimeShotStartPositionMarker);
 
-        slimeShotController.transform.gameObject.SetActive(true);
+        slimeShotController.gameObject.SetActive(true);
     }
 
     /// <summary>
@@ -367,7 +366,7 @@ public class SlimeManager: MonoBehaviour
     }
 
     private void ReturnSlimeShotToPool(SlimeShotController slimeShotController) {
-        slimeShotController.transform.gameObject.SetActive(false);
+        slimeShotController.gameObject.SetActive(false);
         slimeShotController.HitDetected -= OnSlimeShotHitDetected;
         slimeShotController.Rigidbody.velocity = Vector3.zero;
         _activeSlimeShots.Remove(slimeShotController);

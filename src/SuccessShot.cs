@@ -36,7 +36,7 @@ public class SuccessShot : MonoBehaviour
       // this object.
       _explosionParticles.transform.SetParent(transform.parent);
       _explosionParticles.transform.localScale = Vector3.one * 0.1f;
-      _explosionParticles.gameObject.SetActive(true);
+      _explosionParticles.SetActive(true);
       yield return new WaitForSeconds(_duration * 3f);
       Destroy(gameObject);
    }
