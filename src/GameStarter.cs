@@ -6,8 +6,8 @@ public class GameStarter : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // Loads sub scene 2 as soon as this object starts.
-        MonoSingleton<SharedUi>.instance.LoadSubScene(2);
+        // Loads the game scene as soon as this object starts.
+        MonoSingleton<SharedUi>.instance.LoadSubScene(SharedUi.GameSceneIndex);
     }
 
     // Update is called once per frame

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class SharedUi : MonoSingleton<SharedUi>
 {
-    private const int GameSceneIndex = 2;
+    public const int GameSceneIndex = 2;
 
     /// <summary>
     /// Set once the run has been continued with a rewarded ad; cleared on game over.
