@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The rules the jobs rest on, related cases together.</summary>
+/// <summary>The rules the game's flow rests on, related cases together.</summary>
 public class RuleCaseTests
 {
     static TextAdapter Text(string name) => GameObject.Find(name).GetComponent<TextAdapter>();
@@ -33,7 +33,7 @@ public class RuleCaseTests
     [Fact]
     public void MissDropsTheSavedLevelToTheFirstOfItsBlockAtEitherEndOfTheBlock()
     {
-        // Level 7 -> 6 is job 8's own path (JobTests1); these are the block's ends.
+        // Level 7 -> 6 is the miss test's own path (GameRunTests); these are the block's ends.
         Assert.Equal(6, SavedLevelAfterMiss(10));
         Assert.Equal(1, SavedLevelAfterMiss(1));
     }

@@ -1,4 +1,5 @@
-// Jobs 1 to 10 of ../shared/jobs.md, each driven from a fresh launch as the example's commands do.
+// A run of the game, from launch through its levels to game over, each case driven from a fresh
+// launch as the example's commands do.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,12 +13,12 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class JobTests1 : IDisposable
+public class GameRunTests : IDisposable
 {
     readonly TextWriter _console = Console.Out;
     readonly StringWriter _log = new StringWriter();
 
-    public JobTests1() => Console.SetOut(_log);
+    public GameRunTests() => Console.SetOut(_log);
 
     public void Dispose() => Console.SetOut(_console);
 

@@ -12,8 +12,9 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 11 to 19 of the jobs list, each driven as the example's commands drive it.</summary>
-public class JobTests2
+/// <summary>The screens and lobby around a run, input, the wheel and the small scripts, each driven as the
+/// example's commands drive it.</summary>
+public class MenuInputAndScriptTests
 {
     static TextAdapter Text(string name) => GameObject.Find(name).GetComponent<TextAdapter>();
 
